@@ -55,8 +55,8 @@ public class CustomMouseCursor : MonoBehaviour
         // Follow the mouse position
         cursorImage.transform.position = Input.mousePosition;
 
-        // Update the cursor state based on mouse input
-        if (Input.GetMouseButton(0))
+        // Update the cursor state based on mouse input; a held grab keeps its sprite
+        if (Input.GetMouseButton(0) && !_isGrabbing)
         {
             UpdateCursorSprite(CursorState.Click);
         }

@@ -28,7 +28,7 @@ public class GameUI : MonoBehaviour
     public bool InWinAnimation => inWinAnimation;
 
     /// <summary>
-    /// Each call adds one more restart handler to the button.
+    /// Each call sets the one restart handler of the button, however often the game screen is entered.
     /// </summary>
     public void Init()
     {
@@ -36,7 +36,7 @@ public class GameUI : MonoBehaviour
 
         winBadgeAlpha = winBadgeTargetAlpha = 0f;
         
-        restartButton.onClick += () => AppManager.instance.RestartLevel();
+        restartButton.onClick = () => AppManager.instance.RestartLevel();
     }
 
     public void Advance()

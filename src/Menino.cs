@@ -77,10 +77,13 @@ public class Menino : Entity
     /// </summary>
     public void FixedUpdate()
     {
-        // If moving and not stopped by an animation, perform random walk logic
+        // If moving and not stopped by an animation, walk toward a move target, or else at random
         if (isMoving && !visuals.StopMeninoMovement())
         {
-            RandomWalk();
+            if (HasMoveTarget())
+                MoveTowardsTarget();
+            else
+                RandomWalk();
         }
 
         // Decrease talking cooldown timer if it's active
