@@ -34,6 +34,12 @@ public class GameTests
         return Menino.AllActiveMeninos.OrderBy(m => Math.Abs(m.transform.position.x - x)).First();
     }
 
+    static void StartFirstLevel()
+    {
+        Click(880, 1030);
+        Play("wait 1");
+    }
+
     /// <summary>
     /// Enters the sandbox through the navbar just after a regroup, so the next one comes at 2 s.
     /// </summary>
@@ -118,12 +124,10 @@ public class GameTests
         Assert.True(App.IsInMenu());
         Assert.DoesNotContain("RestartLevel", output.ToString());
 
-        Click(880, 1030);
-        Play("wait 1");
+        StartFirstLevel();
         Click(800, 1030);
         Play("wait 1");
-        Click(880, 1030);
-        Play("wait 1");
+        StartFirstLevel();
         Menino square = MeninoAt(3f);
         square.currentOpinionColor = OpinionColor.Blue;
         output.GetStringBuilder().Clear();
@@ -166,8 +170,7 @@ public class GameTests
     [Fact]
     public void PickCarryAndDropWithHoverAndGrabCursor()
     {
-        Click(880, 1030);
-        Play("wait 1");
+        StartFirstLevel();
         Menino square = MeninoAt(3f);
         Vector3 screen = Camera.main.WorldToScreenPoint(square.transform.position);
         Play($"mouse {screen.x + 20} {screen.y}");
@@ -176,21 +179,20 @@ public class GameTests
         Play("down", $"mouse {screen.x - 196} {screen.y + 108}", "wait 0.3");
         Assert.True(square.Grabbed);
         Assert.Equal("cursor-grab", CustomMouseCursor.Instance.cursorImage.sprite.name);
-        Assert.Contains("square-grab", Shown("Menino(Clone)/Sprite (" + (square.transform.position.x).ToString("F2")));
+        Assert.StartsWith("square-grab", square.visuals.meninoSprite.sprite.name);
         float x = square.transform.position.x;
         Assert.Equal((screen.x - 960f - 216f) / 108f, x, 1);
 
         Play("up", "wait 0.1");
         Assert.False(square.Grabbed);
         Assert.NotEqual("cursor-grab", CustomMouseCursor.Instance.cursorImage.sprite.name);
-        Assert.Contains("square-fall-get-up", Shown("Menino(Clone)/Sprite (" + x.ToString("F2")));
+        Assert.StartsWith("square-fall-get-up", square.visuals.meninoSprite.sprite.name);
     }
 
     [Fact]
-    public void MeninoIsTintedByItsOpinionAndSteppsThroughItsAnimation()
+    public void MeninoIsTintedByItsOpinionAndStepsThroughItsAnimation()
     {
-        Click(880, 1030);
-        Play("wait 1");
+        StartFirstLevel();
         Menino red = MeninoAt(-2f);
         SpriteRenderer sprite = red.visuals.meninoSprite;
         Assert.Equal(App.red.ToString(), sprite.color.ToString());
@@ -221,8 +223,7 @@ public class GameTests
     [Fact]
     public void KillZoneDestroysAMeninoCarriedIntoIt()
     {
-        Click(880, 1030);
-        Play("wait 1");
+        StartFirstLevel();
         Menino square = MeninoAt(3f);
         Vector3 screen = Camera.main.WorldToScreenPoint(square.transform.position);
         Play($"mouse {screen.x} {screen.y}", "down", "mouse 150 162", "wait 0.1");
@@ -236,8 +237,7 @@ public class GameTests
     [Fact]
     public void FacingHelpersFaceTheCameraHoldTheHeightAndLookAtTheBoardWithinLimits()
     {
-        Click(880, 1030);
-        Play("wait 1");
+        StartFirstLevel();
         Transform sprite = MeninoAt(3f).visuals.transform;
         Vector3 toCamera = (Camera.main.transform.position - sprite.position).normalized;
         Assert.True(Vector3.Distance(sprite.forward, toCamera) < 0.01f);
