@@ -177,7 +177,7 @@ public class Group
 
 		foreach (var menino in Menino.AllActiveMeninos)
 		{
-			if (menino.currentOpinionColor == OpinionColor.White)
+			if (menino.currentOpinionColor == OpinionColor.White && menino.Group != this)
 			{
 				float distance = Vector3.Distance(GetGroupCenter(), menino.transform.position);
 				if (distance < searchRadius && distance < closestDistance)
@@ -191,7 +191,7 @@ public class Group
 		// Each distance recomputes GetGroupCenter, which is linear in the member count.
 		foreach (var group in GroupManager.Instance.Groups)
 		{
-			if (group.Color == OpinionColor.White)
+			if (group != this && group.Color == OpinionColor.White)
 			{
 				float distance = Vector3.Distance(GetGroupCenter(), group.GetGroupCenter());
 				if (distance < searchRadius && distance < closestDistance)
@@ -217,7 +217,7 @@ public class Group
 
 		foreach (var menino in Menino.AllActiveMeninos)
 		{
-			if (menino.currentOpinionColor == this.Color)
+			if (menino.currentOpinionColor == this.Color && menino.Group != this)
 			{
 				float distance = Vector3.Distance(GetGroupCenter(), menino.transform.position);
 				if (distance < searchRadius && distance < closestDistance)

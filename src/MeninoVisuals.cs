@@ -47,7 +47,7 @@ public class MeninoVisuals : MonoBehaviour
         {
             lookingUp = true;
         }
-        if (menino.Velocity.z < 0.01)
+        if (menino.Velocity.z < -0.01)
         {
             lookingUp = false;
         }
@@ -56,7 +56,7 @@ public class MeninoVisuals : MonoBehaviour
         {
             meninoSprite.flipX = false;
         }
-        if (menino.Velocity.x < 0.01)
+        if (menino.Velocity.x < -0.01)
         {
             meninoSprite.flipX = true;
         }

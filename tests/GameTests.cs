@@ -280,6 +280,19 @@ public class GameTests
     }
 
     [Fact]
+    public void GroupHeadsForAnotherOfItsColourNotItsOwnMembers()
+    {
+        EnterSandbox();
+        Menino first = Spawn(0f, OpinionColor.Red);
+        Spawn(1f, OpinionColor.Red);
+        Menino lone = App.game.InstantiateMenino(new Vector3(0f, 0f, -2.8f), MeninoType.Circle, OpinionColor.Red);
+        Play("wait 6");
+
+        Assert.Equal(3, first.Group.Count);
+        Assert.Same(first.Group, lone.Group);
+    }
+
+    [Fact]
     public void TalksPersuadeWhenPowerBeatsTheDefence()
     {
         EnterSandbox();
