@@ -3,7 +3,7 @@ using UnityEngine;
 /// <summary>
 /// Shared per-type asset of combat values and the named sprite animations that the visuals look up.
 /// </summary>
-[CreateAssetMenuAttribute(fileName = "MeninoData", menuName = "Meninos", order = 1)]
+[CreateAssetMenu(fileName = "MeninoData", menuName = "Meninos", order = 1)]
 public class MeninoData : ScriptableObject
 {
     public int power;
