@@ -114,7 +114,7 @@ public class MeninoVisuals : MonoBehaviour
                     Play("talking-down");
                 }
             }
-            else if (Mathf.Abs(menino.Velocity.magnitude) > 0.1f)
+            else if (menino.Velocity.magnitude > 0.1f)
             {
                 if (lookingUp)
                 {

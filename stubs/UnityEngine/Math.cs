@@ -163,7 +163,6 @@ namespace UnityEngine
     {
         public static float Lerp(float a, float b, float t) => a + (b - a) * Clamp(t, 0f, 1f);
         public static float Clamp(float value, float min, float max) => Math.Clamp(value, min, max);
-        public static float Abs(float value) => Math.Abs(value);
     }
 
     public struct Color
